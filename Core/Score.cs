@@ -1,0 +1,81 @@
+using System.IO;
+
+namespace Core
+{
+    public interface IScore
+    {
+        int GetTotalScore();
+        int GetLevelId();
+        bool FoundChest { get; }
+        bool Failed { get; }
+        double TimeNeeded { get; }
+        int FoundCoins { get; }
+        bool FoundBestPath { get; }
+        bool FoundAdequatPath { get; }
+    }
+
+
+    /// <summary>
+    /// One run of a level: 10 points per tile walked plus the coins found.
+    /// </summary>
+    public class Score : IScore
+    {
+        private const int pointsPerTile = 10;
+        private readonly int levelId;
+        public int WalkedTiles;
+
+
+        public Score(int levelId)
+        {
+            this.levelId = levelId;
+        }
+
+
+        public bool FoundChest { get; set; }
+        public bool Failed { get; set; }
+        public double TimeNeeded { get; set; }
+        public int FoundCoins { get; set; }
+        public bool FoundBestPath { get; set; }
+        public bool FoundAdequatPath { get; set; }
+
+
+        public int GetTotalScore()
+        {
+            return WalkedTiles * pointsPerTile + FoundCoins;
+        }
+
+
+        public int GetLevelId()
+        {
+            return levelId;
+        }
+
+
+        public void Write(BinaryWriter writer)
+        {
+            writer.Write(levelId);
+            writer.Write(WalkedTiles);
+            writer.Write(FoundCoins);
+            writer.Write(FoundChest);
+            writer.Write(Failed);
+            writer.Write(TimeNeeded);
+            writer.Write(FoundBestPath);
+            writer.Write(FoundAdequatPath);
+        }
+
+
+        public static Score Read(BinaryReader reader)
+        {
+            return new Score(reader.ReadInt32())
+                   {
+                       WalkedTiles = reader.ReadInt32(),
+                       FoundCoins = reader.ReadInt32(),
+                       FoundChest = reader.ReadBoolean(),
+                       Failed = reader.ReadBoolean(),
+                       TimeNeeded = reader.ReadDouble(),
+                       FoundBestPath = reader.ReadBoolean(),
+                       FoundAdequatPath = reader.ReadBoolean()
+                   };
+        }
+    }
+}

@@ -1,0 +1,52 @@
+namespace Core
+{
+    public interface ITile
+    {
+        Direction GetDirections();
+        TileFlag GetFlags();
+        TileType GetTileType();
+        Vector2 GetLocation();
+    }
+
+
+    public class Tile : ITile
+    {
+        /// <summary>
+        /// The openings of this tile; an opening is always shared with the neighbour behind it.
+        /// </summary>
+        public Direction Directions;
+        public TileFlag Flags;
+        public TileType Type;
+        private readonly Vector2 location;
+
+
+        public Tile(int x, int y)
+        {
+            location = new Vector2(x, y);
+        }
+
+
+        public Direction GetDirections()
+        {
+            return Directions;
+        }
+
+
+        public TileFlag GetFlags()
+        {
+            return Flags;
+        }
+
+
+        public TileType GetTileType()
+        {
+            return Type;
+        }
+
+
+        public Vector2 GetLocation()
+        {
+            return location;
+        }
+    }
+}
