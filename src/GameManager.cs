@@ -74,9 +74,9 @@ public class GameManager : MonoBehaviour
 										timer += Time.deltaTime;
 								}
 						} else { 
-								// In speed mode a successful finish goes on to another level
+								// In endless mode a successful finish goes on to another level
 								// instead of the score screen.
-								if (game.Finished && (game.Failed || game.Mode != GameMode.SPEED)) {
+								if (game.Finished && (game.Failed || game.Mode != GameMode.Endless)) {
 										if (!scoreScreenEnabled) {
 												// The pause menu is destroyed so that only the score
 												// screen remains.

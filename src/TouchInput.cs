@@ -2,6 +2,7 @@
 
 using Core;
 using UnityEngine;
+using Vector2 = UnityEngine.Vector2;
 
 #endregion
 
@@ -57,8 +58,8 @@ public class TouchInput : MonoBehaviour
                         if (System.Math.Abs(start.x - currentPosition.x) >= 1)
                         {
                             int i = (int)(currentPosition.x - start.x);
-                            Direction direction = i < 0 ? Direction.Left : Direction.Right;
-                            game.FlagNeighbour(direction, TileFlag.MovedTo);
+                            Direction direction = i < 0 ? Direction.LEFT : Direction.RIGHT;
+                            game.FlagNeighbour(direction, TileFlag.SELECTED);
 
                             // stay on current tile for moving to next
                             start = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
@@ -71,8 +72,8 @@ public class TouchInput : MonoBehaviour
                         if (System.Math.Abs(start.y - currentPosition.y) >= 1)
                         {
                             int i = (int)(currentPosition.y - start.y);
-                            Direction direction = i < 0 ? Direction.Down : Direction.Up;
-                            game.FlagNeighbour(direction, TileFlag.MovedTo);
+                            Direction direction = i < 0 ? Direction.BOTTOM : Direction.TOP;
+                            game.FlagNeighbour(direction, TileFlag.SELECTED);
 
                             // stay on current tile for moving to next
                             start = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
