@@ -49,8 +49,8 @@ public class CoreTests
             current = queue.Dequeue();
             foreach (Direction d in new[] { Direction.TOP, Direction.RIGHT, Direction.BOTTOM, Direction.LEFT }.Where(d => Utility.HasFlag(current.GetDirections(), d)))
             {
-                Vector2 l = current.GetLocation();
-                ITile next = game.GetTile(l.X + (d == Direction.RIGHT ? 1 : d == Direction.LEFT ? -1 : 0), l.Y + (d == Direction.TOP ? 1 : d == Direction.BOTTOM ? -1 : 0));
+                Vector2 l = Step(current.GetLocation(), d);
+                ITile next = game.GetTile(l.X, l.Y);
                 if (cameFrom.TryAdd(next, (current, d))) queue.Enqueue(next);
             }
         }
@@ -58,6 +58,12 @@ public class CoreTests
         var route = new List<Direction>();
         for (; current != start; current = cameFrom[current].Item1) route.Insert(0, cameFrom[current].Item2);
         return route;
+    }
+
+
+    public static Vector2 Step(Vector2 l, Direction d)
+    {
+        return new Vector2(l.X + (d == Direction.RIGHT ? 1 : d == Direction.LEFT ? -1 : 0), l.Y + (d == Direction.TOP ? 1 : d == Direction.BOTTOM ? -1 : 0));
     }
 
 
