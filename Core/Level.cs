@@ -14,12 +14,12 @@ namespace Core
     {
         private readonly Game game;
         private readonly int id;
-        public readonly int Width;
-        public readonly int Height;
-        public readonly int Seed;
+        internal readonly int Width;
+        internal readonly int Height;
+        internal readonly int Seed;
 
 
-        public Level(Game game, int id, int width, int height, int seed)
+        internal Level(Game game, int id, int width, int height, int seed)
         {
             this.game = game;
             this.id = id;

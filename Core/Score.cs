@@ -22,21 +22,21 @@ namespace Core
     {
         private const int pointsPerTile = 10;
         private readonly int levelId;
-        public int WalkedTiles;
+        internal int WalkedTiles;
 
 
-        public Score(int levelId)
+        internal Score(int levelId)
         {
             this.levelId = levelId;
         }
 
 
-        public bool FoundChest { get; set; }
-        public bool Failed { get; set; }
-        public double TimeNeeded { get; set; }
-        public int FoundCoins { get; set; }
-        public bool FoundBestPath { get; set; }
-        public bool FoundAdequatPath { get; set; }
+        public bool FoundChest { get; internal set; }
+        public bool Failed { get; internal set; }
+        public double TimeNeeded { get; internal set; }
+        public int FoundCoins { get; internal set; }
+        public bool FoundBestPath { get; internal set; }
+        public bool FoundAdequatPath { get; internal set; }
 
 
         public int GetTotalScore()
@@ -51,7 +51,7 @@ namespace Core
         }
 
 
-        public void Write(BinaryWriter writer)
+        internal void Write(BinaryWriter writer)
         {
             writer.Write(levelId);
             writer.Write(WalkedTiles);
@@ -64,7 +64,7 @@ namespace Core
         }
 
 
-        public static Score Read(BinaryReader reader)
+        internal static Score Read(BinaryReader reader)
         {
             return new Score(reader.ReadInt32())
                    {

@@ -14,13 +14,13 @@ namespace Core
         /// <summary>
         /// The openings of this tile; an opening is always shared with the neighbour behind it.
         /// </summary>
-        public Direction Directions;
-        public TileFlag Flags;
-        public TileType Type;
+        internal Direction Directions;
+        internal TileFlag Flags;
+        internal TileType Type;
         private readonly Vector2 location;
 
 
-        public Tile(int x, int y)
+        internal Tile(int x, int y)
         {
             location = new Vector2(x, y);
         }

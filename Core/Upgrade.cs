@@ -11,11 +11,11 @@ namespace Core
     /// </summary>
     public class Upgrade : IUpgrade
     {
-        public readonly int Price;
-        public bool Owned;
+        internal readonly int Price;
+        internal bool Owned;
 
 
-        public Upgrade(int id, int price)
+        internal Upgrade(int id, int price)
         {
             Id = id;
             Price = price;

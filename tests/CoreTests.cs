@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -190,7 +189,7 @@ public class CoreTests
 
 
     [Fact]
-    public void PauseStopsWalking()
+    public void PauseAndSlowerUpgradeHoldTheCharacterBack()
     {
         Game game = NewGame();
         game.Solve();
@@ -201,6 +200,21 @@ public class CoreTests
         game.TogglePause();
         game.MoveToNextWaypoint(0.5f);
         Assert.NotEqual(start, game.GetPlayerLocation());
+
+        using (var writer = new BinaryWriter(File.Create(savePath)))
+        {
+            writer.Write(20);
+            writer.Write(0);
+            writer.Write(0);
+        }
+
+        game = NewGame();
+        game.UnlockUpgrade(1);
+        game.SelectUpgrade(1);
+        game.Start();
+        game.Solve();
+        game.MoveToNextWaypoint(1);
+        Assert.Equal(0.5, System.Math.Abs(game.GetPlayerLocation().X - start.X) + System.Math.Abs(game.GetPlayerLocation().Y - start.Y), 3);
     }
 
 
