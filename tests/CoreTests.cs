@@ -74,6 +74,20 @@ public class CoreTests
     }
 
 
+    /// <summary>
+    /// A save game with coins only: no upgrades, no scores.
+    /// </summary>
+    public static void WriteSaveGame(string path, int coins)
+    {
+        using (var writer = new BinaryWriter(File.Create(path)))
+        {
+            writer.Write(coins);
+            writer.Write(0);
+            writer.Write(0);
+        }
+    }
+
+
     private static void Walk(Game game, double seconds)
     {
         for (int i = 0; i < seconds * 10 && game.Running; i++) game.MoveToNextWaypoint(0.1f);
@@ -201,13 +215,7 @@ public class CoreTests
         game.MoveToNextWaypoint(0.5f);
         Assert.NotEqual(start, game.GetPlayerLocation());
 
-        using (var writer = new BinaryWriter(File.Create(savePath)))
-        {
-            writer.Write(20);
-            writer.Write(0);
-            writer.Write(0);
-        }
-
+        WriteSaveGame(savePath, 20);
         game = NewGame();
         game.UnlockUpgrade(1);
         game.SelectUpgrade(1);

@@ -168,13 +168,7 @@ public class HostTests
     [Fact]
     public void ShopBuysUpgradesThatShowAndSelectHints()
     {
-        using (var writer = new BinaryWriter(File.Create(Path.Combine(UnityEngine.Application.persistentDataPath, "save.bin"))))
-        {
-            writer.Write(30);
-            writer.Write(0);
-            writer.Write(0);
-        }
-
+        CoreTests.WriteSaveGame(Path.Combine(UnityEngine.Application.persistentDataPath, "save.bin"), 30);
         StartHost();
         Run("click ShopButton");
         Assert.Contains("\"30\"", Run("show ShopButtonOne"));
