@@ -51,9 +51,9 @@ namespace UnityEngine
                 behaviour.Call("Start");
             }
 
-            foreach (MonoBehaviour behaviour in behaviours.Where(b => !b.gameObject.destroyed && b.gameObject.activeInHierarchy)) behaviour.Call("Update");
+            foreach (MonoBehaviour behaviour in behaviours.Where(b => b.gameObject.activeInHierarchy)) behaviour.Call("Update");
             GUI.Labels.Clear();
-            foreach (MonoBehaviour behaviour in behaviours.Where(b => !b.gameObject.destroyed && b.gameObject.activeInHierarchy)) behaviour.Call("OnGUI");
+            foreach (MonoBehaviour behaviour in behaviours.Where(b => b.gameObject.activeInHierarchy)) behaviour.Call("OnGUI");
 
             foreach (GameObject gameObject in Object.destroyQueue.ToList()) gameObject.DestroyNow();
             Object.destroyQueue.Clear();
