@@ -13,7 +13,7 @@ public class Debugging : MonoBehaviour
 		/// created the list.
 		/// </summary>
 		private static List<string> log;
-		private static float playerSpeed;
+		private static float playerSpeed = -1;
 		private static float lastPlayerSpeed;
 		private static bool showScores;
 		private string pauseText;
@@ -69,7 +69,7 @@ public class Debugging : MonoBehaviour
 
 				}
 		
-				if (showLog) {
+				if (showLog && log != null) {
 						string logToDisplay = "";
 						// Shows at most the last 14 entries; IndexOf returns the first match, so a
 						// repeated message counts at its earliest position and its later copies

@@ -76,8 +76,8 @@ public class Language
         // return null and .text throws.
         string file = Resources.Load<TextAsset>("lang/" + lang).text;
         // Splitting on '\n' only leaves a trailing '\r' on each value if the file has Windows line
-        // endings.
-        string[] lines = file.Split('\n');
+        // endings; a line break after the last line is dropped first.
+        string[] lines = file.TrimEnd('\n').Split('\n');
 
         for (int i = 0; i < lines.Length; ++i)
         {
@@ -108,7 +108,7 @@ public class Language
                 using (StreamReader sr = new StreamReader(fs))
                 {
                     string content = sr.ReadToEnd();
-                    string[] lines = content.Split('\n');
+                    string[] lines = content.TrimEnd('\n').Split('\n');
 
                     for (int i = 0; i < lines.Length; ++i)
                     {

@@ -42,5 +42,9 @@ public class ScriptTests
         language.Initialize(folder);
         language.LoadLanguage(1);
         Assert.Equal("B", language.GetString("dark"));
+
+        File.WriteAllText(Path.Combine(folder, "de.txt"), "0\n1\n2\n3\n4\n5\n6\n7\n8\n9\n10\n11\n12\n13\n");
+        language.LoadLanguage(0);
+        Assert.Equal("13", language.GetString("upgradethree"));
     }
 }
