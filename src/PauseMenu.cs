@@ -40,8 +40,8 @@ public class PauseMenu : MonoBehaviour
 
     public void RetryLevel()
     {
-        GameObject gameObject = GameObject.Find("GameManager");
-        GameManager manager = gameObject.GetComponent<GameManager>();
+        GameObject managerObject = GameObject.Find("GameManager");
+        GameManager manager = managerObject.GetComponent<GameManager>();
         // Must run before Application.LoadLevel(2) so the manager is ready for the level being
         // loaded.
         manager.WaitForLevel();

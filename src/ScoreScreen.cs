@@ -93,8 +93,8 @@ public class ScoreScreen : MonoBehaviour
 
     public void LoadNextLevel()
     {
-        GameObject gameObject = GameObject.Find("GameManager");
-        GameManager manager = gameObject.GetComponent<GameManager>();
+        GameObject managerObject = GameObject.Find("GameManager");
+        GameManager manager = managerObject.GetComponent<GameManager>();
         manager.WaitForLevel();
 
         // Assumes levels are numbered consecutively.
@@ -105,8 +105,8 @@ public class ScoreScreen : MonoBehaviour
 
     public void RetryLevel()
     {
-        GameObject gameObject = GameObject.Find("GameManager");
-        GameManager manager = gameObject.GetComponent<GameManager>();
+        GameObject managerObject = GameObject.Find("GameManager");
+        GameManager manager = managerObject.GetComponent<GameManager>();
         manager.WaitForLevel();
 
         game.LoadLevel(levelId);
