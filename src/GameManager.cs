@@ -139,7 +139,7 @@ public class GameManager : MonoBehaviour
 				Vector2 maze = game.GetSize ();
 				treasures = new List<GameObject> ();
 				tiles = new GameObject[0, 0];
-				// Centres the camera on the maze; for a 15x10 maze it sits at (7, 4).
+				// Centres the camera on the maze; for a 15x10 maze it sits at (6.5, 4.5).
 				Camera.main.transform.position = new Vector3 (maze.X / 2 - 0.5f, maze.Y / 2 - 0.5f, -1);
 				var position = Camera.main.transform.position;
 				position.z = 1;
@@ -157,7 +157,7 @@ public class GameManager : MonoBehaviour
 				waitingForNextLevel = false;
 		}
 
-		private void ArrangeGameObjects (System.Collections.Generic.IEnumerable<ITile> tiles = null)
+		private void ArrangeGameObjects (IEnumerable<ITile> tiles = null)
 		{
 				Vector2 maze = game.GetSize ();
 				// New levels are placed to the right of the current one; a 15-wide maze gives an
@@ -198,32 +198,30 @@ public class GameManager : MonoBehaviour
 						if (GameObject.Find ("wayStart") == null) {
 								// These positions use x without offsetX, so they are placed
 								// relative to the first maze.
-								GameObject nativeStart = Instantiate (TilePrefabs [5], new Vector3 (x - 1, y), Quaternion.identity) as GameObject;
-								nativeStart.name = tile.GetTileType ().ToString ();
-								nativeStart.transform.Rotate (Vector3.up, 180);
-								nativeStart.transform.Rotate (Vector3.right, 90);
-								nativeStart.transform.localScale = new Vector3 (scale, scale, scale);
-								start = nativeStart;
+								start = Instantiate (TilePrefabs [5], new Vector3 (x - 1, y), Quaternion.identity) as GameObject;
+								start.name = tile.GetTileType ().ToString ();
+								start.transform.Rotate (Vector3.up, 180);
+								start.transform.Rotate (Vector3.right, 90);
+								start.transform.localScale = new Vector3 (scale, scale, scale);
 				
 				
-								GameObject way = Instantiate (TilePrefabs [6], new Vector3 (x - 2.5f, y - 0.2f, 0.1f), Quaternion.identity) as GameObject;
-								way.name = "wayStart";
-								way.transform.Rotate (Vector3.up, 180);
-								way.transform.Rotate (Vector3.right, 90);
-								way.transform.localScale = new Vector3 (0.4f, 0.4f, 0.4f);
+								GameObject wayStart = Instantiate (TilePrefabs [6], new Vector3 (x - 2.5f, y - 0.2f, 0.1f), Quaternion.identity) as GameObject;
+								wayStart.name = "wayStart";
+								wayStart.transform.Rotate (Vector3.up, 180);
+								wayStart.transform.Rotate (Vector3.right, 90);
+								wayStart.transform.localScale = new Vector3 (0.4f, 0.4f, 0.4f);
 						}
 						break;
 				case TileType.END:
-						GameObject nativeFinish = Instantiate (TilePrefabs [5], new Vector3 (x + 1, y), Quaternion.identity) as GameObject;
-						nativeFinish.name = tile.GetTileType ().ToString ();
-						nativeFinish.transform.Rotate (Vector3.right, 270);
-						nativeFinish.transform.localScale = new Vector3 (scale, scale, scale);
-						finish = nativeFinish;
+						finish = Instantiate (TilePrefabs [5], new Vector3 (x + 1, y), Quaternion.identity) as GameObject;
+						finish.name = tile.GetTileType ().ToString ();
+						finish.transform.Rotate (Vector3.right, 270);
+						finish.transform.localScale = new Vector3 (scale, scale, scale);
 		
-						GameObject way2 = Instantiate (TilePrefabs [7], new Vector3 (x + 2.5f, y - 1.2f, 0.1f), Quaternion.identity) as GameObject;
-						way2.name = "wayFinish";
-						way2.transform.Rotate (Vector3.right, 270);
-						way2.transform.localScale = new Vector3 (0.4f, 0.4f, 0.4f);
+						GameObject wayFinish = Instantiate (TilePrefabs [7], new Vector3 (x + 2.5f, y - 1.2f, 0.1f), Quaternion.identity) as GameObject;
+						wayFinish.name = "wayFinish";
+						wayFinish.transform.Rotate (Vector3.right, 270);
+						wayFinish.transform.localScale = new Vector3 (0.4f, 0.4f, 0.4f);
 						break;
 				case TileType.SUCCESS:
 				case TileType.FAILURE:
@@ -400,7 +398,7 @@ public class GameManager : MonoBehaviour
 
 		}
 
-		private void BuildNewMaze (System.Collections.Generic.IEnumerable<ITile> tiles)
+		private void BuildNewMaze (IEnumerable<ITile> tiles)
 		{
 				if (tiles != null) {
 						Debugging.Log ("building new maze");
