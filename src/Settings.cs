@@ -69,8 +69,7 @@ internal class Settings
         else
         {
             // System language names other than German or English throw in GetLanguageIndex.
-            int index = Language.GetInstance().GetLanguageIndex(Application.systemLanguage.ToString());
-            selectedLanguage = index;
+            selectedLanguage = Language.GetInstance().GetLanguageIndex(Application.systemLanguage.ToString());
             music = true;
             sounds = true;
 
