@@ -6,7 +6,7 @@ using Core;
 using Xunit;
 
 /// <summary>
-/// Each job played through the host's scenes and the real scripts, with a fresh save folder.
+/// Each use of the game played through the host's scenes and the real scripts, with a fresh save folder.
 /// </summary>
 public class HostTests
 {
